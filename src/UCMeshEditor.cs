@@ -117,12 +117,15 @@ namespace MeshProcess
 
         private void UCMeshEditor_Load(object sender, EventArgs e)
         {
-            IntPtr ptrSource = this.CreateGraphics().GetHdc();
+            Graphics graphics = this.CreateGraphics();
+            IntPtr ptrSource = graphics.GetHdc();
             // HORZSIZE divided by HORZRES gives millimetres per pixel horizontally;
             // GetViewAndMouseStatus multiplies by this, so until Load runs unitX and unitY are 0
             // and the published scale is 0.
             unitX = (double)GetDeviceCaps(ptrSource, HORZSIZE) / (double)GetDeviceCaps(ptrSource, HORZRES);
             unitY = (double)GetDeviceCaps(ptrSource, VERTSIZE) / (double)GetDeviceCaps(ptrSource, VERTRES);
+            graphics.ReleaseHdc(ptrSource);
+            graphics.Dispose();
         }
 
         public UCMeshEditor()
