@@ -27,9 +27,9 @@ namespace GeoSigmaDrawLib
         /// </summary>
         void Near(double ax, double ay, double bx, double by, double radius, double wellRadius, Action<int, int, double> edit)
         {
+            double length = Distance(ax, ay, bx, by);
             EachNode((i, j, x, y) =>
             {
-                double length = Distance(ax, ay, bx, by);
                 double t = length > 0 ? Math.Max(0, Math.Min(1, ((x - ax) * (bx - ax) + (y - ay) * (by - ay)) / (length * length))) : 0;
                 double d = Distance(x, y, ax + t * (bx - ax), ay + t * (by - ay));
                 if (d <= radius && !NearWell(x, y, wellRadius) && !(faultControl && CrossesFault(bx, by, x, y)))

@@ -356,17 +356,19 @@ namespace GeoSigmaDrawLib
                 return false;
             drawing.Grid = grid.Clone();
             var old = drawing.Elements;
-            destroyed.AddRange(Enumerable.Range(0, old.Count).Where(k => old[k].Kind == "line" && (old[k].Layer == layerName || old[k].Layer == layerNoName)).Select(k => (long)k));
-            drawing.Elements = old.Where((e, k) => !destroyed.Contains(k)).ToList();
-            foreach (var level in Levels().ToList())
+            var removed = Enumerable.Range(0, old.Count).Where(k => old[k].Kind == "line" && (old[k].Layer == layerName || old[k].Layer == layerNoName)).ToList();
+            destroyed.AddRange(removed.Select(k => (long)k));
+            drawing.Elements = old.Where((e, k) => !removed.Contains(k)).ToList();
+            var levels = Levels().ToList();
+            for (int n = 0; n < levels.Count; n++)
             {
                 inserted.Add(drawing.Elements.Count);
                 drawing.Elements.Add(new Element
                 {
                     Kind = "line",
-                    Layer = markStep > 0 && Math.Round((level - contourMin) / contourSpace) % markStep == 0 ? layerName : layerNoName,
-                    Name = LevelName(level),
-                    Coords = ContourPoints(level),
+                    Layer = markStep > 0 && n % markStep == 0 ? layerName : layerNoName,
+                    Name = LevelName(levels[n]),
+                    Coords = ContourPoints(levels[n]),
                 });
             }
             return true;
