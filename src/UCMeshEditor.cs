@@ -480,7 +480,7 @@ namespace MeshProcess
             updateEditorParProperty();
 
 
-            return IsSaved;
+            return ret;
         }
         /// <summary>
         /// Starts a stroke: records the press point and opens an editor command that MouseUp closes
@@ -611,8 +611,8 @@ namespace MeshProcess
                     { // 克隆复制源
 
                         // The first click with the clone stamp samples the source circle and
-                        // switches to GridCloneStamp; it returns before EndCommand, so the command
-                        // begun on press is still open.
+                        // switches to GridCloneStamp; no command was begun on press for sampling,
+                        // so it returns before EndCommand.
                         editor?.GridStampCloneSample(e.X, e.Y, (float)EditorParameter.OperatorRadius);
 
                         // After this, each release pastes the sampled circle at the click point
@@ -725,6 +725,10 @@ namespace MeshProcess
                 if (OperaCommandType.GridCloneStampCircle == CommandStatus || OperaCommandType.GridCloneStamp == CommandStatus)
                 {
                     editor?.DrawCircleStampClone(e.X, e.Y, (float)EditorParameter.OperatorRadius);
+
+                    // The clone stamp samples and pastes on release alone; a drag applies nothing
+                    // and so must not mark the stroke as moving.
+                    return;
                 }
                 else
                 {
@@ -1563,6 +1567,15 @@ namespace MeshProcess
             // The shared status is cleared before the editor is freed, so readers never see a view
             // record pointing to a window whose editor no longer exists.
             clearViewStatus();
+
+            // The views and mapped files are released after the final record is written; a reader
+            // that still holds a block open keeps that record.
+            accessorMousePos?.Dispose();
+            accessorViewStatus?.Dispose();
+            mmfMousePos?.Dispose();
+            mmfViewStatus?.Dispose();
+            accessorMousePos = accessorViewStatus = null;
+            mmfMousePos = mmfViewStatus = null;
 
             editor?.FreeAll();
             editor = null;

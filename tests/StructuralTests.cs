@@ -103,6 +103,13 @@ namespace MeshProcess.Tests
             e.ClickAt(40, 40);
             Assert.Equal(sourceStep, e.Z(50, 40) - e.Z(40, 40), 9);
             Assert.True(e.CanUndo());
+
+            e.CloneStampCircle();
+            var press = e.At(120, 100);
+            e.Down(press);
+            e.MoveTo(new Point(press.X + 5, press.Y));
+            e.Up(new Point(press.X + 5, press.Y));
+            Assert.Equal(OperaCommandType.GridCloneStamp, e.CommandStatus);
         });
 
         [Fact]
