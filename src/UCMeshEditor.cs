@@ -32,7 +32,7 @@ namespace MeshProcess
 
         [DllImport("User32.dll")]
         extern static
-        public int GetSystemMetrics(int hWnd);
+        public int GetSystemMetrics(int nIndex);
         #endregion
 
         #region 参数属性
@@ -118,13 +118,13 @@ namespace MeshProcess
         private void UCMeshEditor_Load(object sender, EventArgs e)
         {
             Graphics graphics = this.CreateGraphics();
-            IntPtr ptrSource = graphics.GetHdc();
+            IntPtr hdc = graphics.GetHdc();
             // HORZSIZE divided by HORZRES gives millimetres per pixel horizontally;
             // GetViewAndMouseStatus multiplies by this, so until Load runs unitX and unitY are 0
             // and the published scale is 0.
-            unitX = (double)GetDeviceCaps(ptrSource, HORZSIZE) / (double)GetDeviceCaps(ptrSource, HORZRES);
-            unitY = (double)GetDeviceCaps(ptrSource, VERTSIZE) / (double)GetDeviceCaps(ptrSource, VERTRES);
-            graphics.ReleaseHdc(ptrSource);
+            unitX = (double)GetDeviceCaps(hdc, HORZSIZE) / (double)GetDeviceCaps(hdc, HORZRES);
+            unitY = (double)GetDeviceCaps(hdc, VERTSIZE) / (double)GetDeviceCaps(hdc, VERTRES);
+            graphics.ReleaseHdc(hdc);
             graphics.Dispose();
         }
 
@@ -350,7 +350,7 @@ namespace MeshProcess
             // with OperationType 1 to tell it apart from the view record, which uses 2.
             if (tempMouseX != MouseXLast || tempMouseY != MouseYLast)
             {
-                var msgMP = new DrawerViewStatus()
+                var mouseStatus = new DrawerViewStatus()
                 {
                     WinHandle = this.Handle,
                     MouseX = tempMouseX,
@@ -358,7 +358,7 @@ namespace MeshProcess
                     OperationType = 1
                 };
 
-                accessorMousePos.Write(0, ref msgMP);
+                accessorMousePos.Write(0, ref mouseStatus);
                 MouseXLast = tempMouseX;
                 MouseYLast = tempMouseY;
                 Trace.WriteLine($"MouseStatus:{tempMouseX},{tempMouseY}");
@@ -373,14 +373,14 @@ namespace MeshProcess
         {
             if (accessorMousePos != null)
             {
-                var mpMP = new DrawerViewStatus()
+                var mouseStatus = new DrawerViewStatus()
                 {
                     WinHandle = IntPtr.Zero,
                     MouseX = 0,
                     MouseY = 0,
                     OperationType = -1
                 };
-                accessorMousePos.Write(0, ref mpMP);
+                accessorMousePos.Write(0, ref mouseStatus);
             }
             if (accessorViewStatus != null)
             {
@@ -461,7 +461,7 @@ namespace MeshProcess
             else
                 editor?.ZoomView();
         }
-        public bool PushbackData(string controuLayer, List<long> destroyPositions, List<long> insertedPositions, string layerName, string layerNoName)
+        public bool PushbackData(string contourLayer, List<long> destroyPositions, List<long> insertedPositions, string layerName, string layerNoName)
         {
             if (editor == null)
             {
@@ -470,7 +470,7 @@ namespace MeshProcess
 
             // EditorType is passed so the editor writes the data back in the form used by the
             // current mode; IsSaved becomes true only on success.
-            bool ret = editor.PushbackData(controuLayer, destroyPositions, insertedPositions, layerName, layerNoName, EditorType);
+            bool ret = editor.PushbackData(contourLayer, destroyPositions, insertedPositions, layerName, layerNoName, EditorType);
 
             if (ret)
             {
@@ -925,13 +925,13 @@ namespace MeshProcess
         /// <summary>
         /// 高程滤波
         /// </summary>
-        /// <param name="throld">滤波容差</param>
-        public void FilterMesh(float throld)
+        /// <param name="threshold">滤波容差</param>
+        public void FilterMesh(float threshold)
         {
             // Filtering is one command, so it can be undone as a single step.
             editor?.StartCommand();
 
-            editor?.FilterMesh(throld);
+            editor?.FilterMesh(threshold);
 
             editor?.EndCommand();
         }
