@@ -122,8 +122,8 @@ namespace MeshProcess
             // HORZSIZE divided by HORZRES gives millimetres per pixel horizontally;
             // GetViewAndMouseStatus multiplies by this, so until Load runs unitX and unitY are 0
             // and the published scale is 0.
-            unitX = (double)GetDeviceCaps(hdc, HORZSIZE) / (double)GetDeviceCaps(hdc, HORZRES);
-            unitY = (double)GetDeviceCaps(hdc, VERTSIZE) / (double)GetDeviceCaps(hdc, VERTRES);
+            unitX = (double)GetDeviceCaps(hdc, HORZSIZE) / GetDeviceCaps(hdc, HORZRES);
+            unitY = (double)GetDeviceCaps(hdc, VERTSIZE) / GetDeviceCaps(hdc, VERTRES);
             graphics.ReleaseHdc(hdc);
             graphics.Dispose();
         }
@@ -384,19 +384,13 @@ namespace MeshProcess
             }
             if (accessorViewStatus != null)
             {
-                double tempViewX = 0;
-                double tempViewY = 0;
-
-                double scaleX = 0;
-                double scaleY = 0;
-
                 var viewStatus = new DrawerViewStatus()
                 {
                     WinHandle = IntPtr.Zero,
-                    CoordinateXMin = tempViewX,
-                    CoordinateYMax = tempViewY,
-                    ScaleX = scaleX,
-                    ScaleY = scaleY,
+                    CoordinateXMin = 0,
+                    CoordinateYMax = 0,
+                    ScaleX = 0,
+                    ScaleY = 0,
                     OperationType = -1,
                 };
 
@@ -442,9 +436,7 @@ namespace MeshProcess
                 InitEditor();
             }
 
-            bool isValid = OpenDraw(drawerdata.pXy, 0);
-
-            return isValid;
+            return OpenDraw(drawerdata.pXy, 0);
         }
 
         /// <summary>
@@ -785,7 +777,7 @@ namespace MeshProcess
                         // small steps.
                         mouseUpPt = new Point(e.X, e.Y);
 
-                        editor?.DragShape(mouseDownPt.X, mouseDownPt.Y, mouseUpPt.X, mouseUpPt.Y, (float)EditorParameter.OperatorRadius, (EditorParameter.Strength * 1.0f));
+                        editor?.DragShape(mouseDownPt.X, mouseDownPt.Y, mouseUpPt.X, mouseUpPt.Y, (float)EditorParameter.OperatorRadius, EditorParameter.Strength);
                     }
 
                     UpdateVolumeChanged?.Invoke(this, EventArgs.Empty);
@@ -1088,9 +1080,7 @@ namespace MeshProcess
                 return false;
             }
 
-            bool ret = editor.CompileExpressionZ(expressionString);
-
-            return ret;
+            return editor.CompileExpressionZ(expressionString);
         }
 
         public bool CalculateZByExpression(string expressionString)
@@ -1182,9 +1172,7 @@ namespace MeshProcess
                 return false;
             }
 
-            bool ret = editor.RectificationMeshWellCompute(deltaz, correctionType, gridNum, type, factor);
-
-            return ret;
+            return editor.RectificationMeshWellCompute(deltaz, correctionType, gridNum, type, factor);
         }
 
         public void MeshWellThreadStop()
